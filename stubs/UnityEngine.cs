@@ -49,8 +49,10 @@ namespace UnityEngine
             }
             foreach (var c in copy.components.Skip(1))
                 foreach (var f in c.GetType().GetFields(Engine.All))
-                    if (f.GetValue(c) is Component own && original.components.IndexOf(own) > 0)
-                        f.SetValue(c, copy.components[original.components.IndexOf(own)]);
+                {
+                    var own = f.GetValue(c) is Component field ? original.components.IndexOf(field) : -1;
+                    if (own >= 0) f.SetValue(c, copy.components[own]);
+                }
             return copy;
         }
     }
@@ -84,8 +86,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-
-        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
     }
 
     public class Component : Object

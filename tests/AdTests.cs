@@ -85,6 +85,6 @@ public class AdTests : Play
         Do("network on", "wait 0.1");
         Assert.Equal(new[] { "ad: video shown" }, Reported("ad: video"));
         Engine.Run(1.1f);
-        Assert.True(GameObject.Find("Shield") != null);
+        Assert.True(RewardSceneMan.Intence.Shield.activeSelf);
     }
 }

@@ -35,9 +35,9 @@ public class GameTests : Play
         var screen = Do("press Play");
         Assert.Equal(new[] { "sound: Pop", "sound: Ninja" }, Reported("sound:"));
         Assert.Contains("buttons Left Right |", screen);
-        Assert.False(Shown("ScoreBoard"));
+        Assert.False(ScoreBoardMan.Intence.gameObject.activeSelf);
         Assert.False(NinjaMan.GameOver);
-        Assert.True(Shown("BigShield"));
+        Assert.True(Dropper.BigShield.activeSelf);
         Assert.Equal("", PlayerPrefs.GetString("RewardClientAShield"));
     }
 
@@ -126,7 +126,7 @@ public class GameTests : Play
         Host.Start();
         Round("Left");
         Drop(Dropper.ObstacleDropperLeft, shield: true);
-        Until(() => Shown("NinjaShield"));
+        Until(() => Ninja.ShieldObj.activeSelf);
         Assert.Equal(new[] { "sound: Ninja" }, Reported("sound:"));
         Assert.Equal("YellowShield", Ninja.ShieldIMG.sprite.name);
         var bomb = Drop(Dropper.ObstacleDropperLeft);
@@ -136,9 +136,9 @@ public class GameTests : Play
         Engine.Run(1.3f);
         Assert.False(Ninja.ShieldObj.GetComponent<Animator>().enabled);
         Engine.Run(1.9f);
-        Assert.True(Shown("NinjaShield"));
+        Assert.True(Ninja.ShieldObj.activeSelf);
         Engine.Run(0.1f);
-        Assert.False(Shown("NinjaShield"));
+        Assert.False(Ninja.ShieldObj.activeSelf);
     }
 
     [Fact]
@@ -147,13 +147,13 @@ public class GameTests : Play
         Host.Start();
         Round("Left");
         Drop(Dropper.ObstacleDropperLeft, shield: true);
-        Until(() => Shown("NinjaShield"));
+        Until(() => Ninja.ShieldObj.activeSelf);
         Engine.Run(3 - 2.74f);
         Drop(Dropper.ObstacleDropperLeft, shield: true);
         Engine.Run(6.9f);
-        Assert.True(Shown("NinjaShield"));
+        Assert.True(Ninja.ShieldObj.activeSelf);
         Engine.Run(2.1f);
-        Assert.False(Shown("NinjaShield"));
+        Assert.False(Ninja.ShieldObj.activeSelf);
     }
 
     [Fact]
@@ -167,7 +167,7 @@ public class GameTests : Play
         Until(() => pickup == null);
         Engine.Frame();
         Assert.Equal(new[] { "sound: Sword" }, Reported("sound:"));
-        Assert.False(Shown("NinjaShield"));
+        Assert.False(Ninja.ShieldObj.activeSelf);
         Drop(Dropper.ObstacleDropperLeft);
         Until(() => NinjaMan.GameOver);
     }
@@ -235,9 +235,9 @@ public class GameTests : Play
     {
         Host.Start();
         Engine.Frame();
-        Assert.Equal(4, GameObject.Find("Shuriken").transform.eulerAngles.z);
+        Assert.Equal(4, Object.FindObjectsOfType<Rotate>()[0].transform.eulerAngles.z);
         var sway = Mathf.Sin(Time.time - Engine.Step);
-        var cloud = GameObject.Find("Cloud").transform.position;
+        var cloud = Object.FindObjectsOfType<ShakeMe>()[0].transform.position;
         Assert.Equal(3 + sway, cloud.x, 4);
         Assert.Equal(7 + sway, cloud.y, 4);
     }

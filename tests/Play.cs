@@ -45,8 +45,6 @@ public abstract class Play
         return lines;
     }
 
-    protected static bool Shown(string name) => GameObject.Find(name) != null;
-
     protected static void Until(Func<bool> done)
     {
         for (var n = 0; n < 1000 && !done(); n++) Engine.Frame();
