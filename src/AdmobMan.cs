@@ -59,8 +59,8 @@ public class AdmobMan : MonoBehaviour {
     
     
     /// <summary>
-    /// A failed banner load is handled like a close, so a new banner request is built straight
-    /// away.
+    /// A failed banner load is handled like a close, so a new banner request is built on the main
+    /// thread.
     /// </summary>
     public void HandleOnAdFailedToLoad__BannerObj(object sender, AdFailedToLoadEventArgs args)
     {
@@ -75,15 +75,17 @@ public class AdmobMan : MonoBehaviour {
     }
 
     /// <summary>
-    /// Handlers come off the old view before the rebuild, because BuildBannerADRequest adds them
-    /// again on a new view.
+    /// Handlers come off the old view, and it is destroyed, before the rebuild, because
+    /// BuildBannerADRequest adds them again on a new view. The rebuild reads PlayerPrefs, so it is
+    /// queued to the main thread.
     /// </summary>
     public void HandleOnAdClosed__BannerObj(object sender = null, EventArgs args = null)
     {
         BannerObj.OnAdFailedToLoad -= HandleOnAdFailedToLoad__BannerObj;
         BannerObj.OnAdOpening -= HandleOnAdOpened__BannerObj;
         BannerObj.OnAdClosed -= HandleOnAdClosed__BannerObj;
-        BuildBannerADRequest();
+        BannerObj.Destroy();
+        UnityMainThreadDispatcher.Instance().Enqueue(BuildBannerADRequest);
     }
     
 
@@ -113,7 +115,7 @@ public class AdmobMan : MonoBehaviour {
 
     /// <summary>
     /// Handlers come off before BuildInterstitialADRequest adds them again; otherwise each reload
-    /// would stack another set.
+    /// would stack another set. The reload reads PlayerPrefs, so it is queued to the main thread.
     /// </summary>
     public void HandleOnAdClosed(object sender = null, EventArgs args = null)
     {
@@ -122,7 +124,7 @@ public class AdmobMan : MonoBehaviour {
         InterstitialObj.OnAdOpening -= HandleOnAdOpened;
         InterstitialObj.OnAdClosed -= HandleOnAdClosed;
         InterstitialObj.OnAdLeavingApplication -= HandleOnAdLeavingApplication;
-        BuildInterstitialADRequest();
+        UnityMainThreadDispatcher.Instance().Enqueue(BuildInterstitialADRequest);
     }
 
     /// <summary>

@@ -47,19 +47,25 @@ public class RewardADMan : MonoBehaviour
     public void HandleRewardBasedVideoLoaded(object sender, System.EventArgs args)
     {
         // Shows the video as soon as it loads if the player pressed the gift in the reward scene
-        // and is still waiting.
-        if (SceneManager.GetActiveScene().buildIndex == 1 && RewardSceneMan.IsClientWaitingToSeeAD)
+        // and is still waiting. Ad events may arrive off the main thread, where the scene is read.
+        UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
-            VideoAD.Show();
-        }
+            if (SceneManager.GetActiveScene().buildIndex == 1 && RewardSceneMan.IsClientWaitingToSeeAD)
+            {
+                VideoAD.Show();
+            }
+        });
     }
 
     public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
         // Scene 1 is the reward scene; in any other scene only the retry runs.
-        if (SceneManager.GetActiveScene().buildIndex == 1) {
-            RewardSceneMan.Intence.SetLoadingFailedStatus();
-        }        LoadAD();
+        UnityMainThreadDispatcher.Instance().Enqueue(() =>
+        {
+            if (SceneManager.GetActiveScene().buildIndex == 1) {
+                RewardSceneMan.Intence.SetLoadingFailedStatus();
+            }        LoadAD();
+        });
     }
 
     public void HandleRewardBasedVideoOpened(object sender, System.EventArgs args)
@@ -70,10 +76,16 @@ public class RewardADMan : MonoBehaviour
     {
     } 
 
+    /// <summary>
+    /// Queued to the main thread like the reward, so it runs after the reward is granted.
+    /// </summary>
     public void HandleRewardBasedVideoClosed(object sender, System.EventArgs args)
     {
-        RewardSceneMan.Intence.CloseRewardScene(false);
-        LoadAD();
+        UnityMainThreadDispatcher.Instance().Enqueue(() =>
+        {
+            RewardSceneMan.Intence.CloseRewardScene(false);
+            LoadAD();
+        });
     }
 
     /// <summary>

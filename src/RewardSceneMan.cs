@@ -77,6 +77,7 @@ public class RewardSceneMan : MonoBehaviour
             {
                 MianPanel.gameObject.SetActive(false);
                 GiftObj.gameObject.SetActive(true);
+                IsClientWaitingToSeeAD = false;
             }
             else{SceneManager.LoadScene(0);}
         }

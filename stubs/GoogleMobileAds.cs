@@ -1,9 +1,11 @@
 // Stand-in for the AdMob SDK (GoogleMobileAds.Api): it is not the SDK and reaches no ad service. It holds
 // only the members that AdmobMan and RewardADMan call. A load answers on a later frame, through a persistent
 // object of its own: loaded, or failed while MobileAds.NetworkOn is off. A shown interstitial or video stays
-// on screen for one second of frames, then closes. MobileAds.Tap taps the ad on screen.
+// on screen for one second of frames, then closes. MobileAds.Tap taps the ad on screen. As on Android, the
+// events are raised on the SDK's own thread, not Unity's main thread.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -65,7 +67,7 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded() => loaded;
 
-        public void LoadAd(AdRequest request) => AdAnswers.Later(() =>
+        public void LoadAd(AdRequest request) => AdAnswers.Later(() => Raise(() =>
         {
             if (!MobileAds.NetworkOn)
             {
@@ -79,7 +81,7 @@ namespace GoogleMobileAds.Api
                 Console.WriteLine("ad: banner up at " + banner.position);
             }
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
-        });
+        }));
 
         /// <summary>Shows a loaded ad; it closes a second later, a video once it is watched.</summary>
         public void Show()
@@ -88,27 +90,42 @@ namespace GoogleMobileAds.Api
             loaded = false;
             MobileAds.OnScreen[kind] = this;
             Console.WriteLine($"ad: {kind} shown");
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            if (this is RewardBasedVideoAd) OnAdStarted?.Invoke(this, EventArgs.Empty);
-            AdAnswers.Later(() =>
+            Raise(() =>
+            {
+                OnAdOpening?.Invoke(this, EventArgs.Empty);
+                if (this is RewardBasedVideoAd) OnAdStarted?.Invoke(this, EventArgs.Empty);
+            });
+            AdAnswers.Later(() => Raise(() =>
             {
                 MobileAds.OnScreen.Remove(kind);
                 if (this is RewardBasedVideoAd) OnAdRewarded?.Invoke(this, new Reward());
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
-            }, 50);
+            }), 50);
         }
 
-        /// <summary>A tapped banner opens and closes; a tapped interstitial or video leaves the app.</summary>
-        internal void Tapped()
+        /// <summary>A tapped banner opens its page and closes it, and stays up; a tapped interstitial or video leaves the app.</summary>
+        internal void Tapped() => Raise(() =>
         {
             if (!(this is BannerView))
             {
                 OnAdLeavingApplication?.Invoke(this, EventArgs.Empty);
                 return;
             }
-            MobileAds.OnScreen.Remove(kind);
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdClosed?.Invoke(this, EventArgs.Empty);
+        });
+
+        /// <summary>Raises events on a thread of the SDK's own, and waits for it; what throws there goes no further.</summary>
+        static void Raise(Action events)
+        {
+            var thread = new Thread(() =>
+            {
+                Engine.OffMainThread = true;
+                try { events(); }
+                catch (Exception e) { Console.WriteLine("exception: " + e.Message); }
+            });
+            thread.Start();
+            thread.Join();
         }
     }
 
@@ -116,6 +133,13 @@ namespace GoogleMobileAds.Api
     {
         internal readonly AdPosition position;
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) : base("banner") => this.position = position;
+
+        public void Destroy()
+        {
+            if (MobileAds.OnScreen.GetValueOrDefault("banner") != this) return;
+            MobileAds.OnScreen.Remove("banner");
+            Console.WriteLine("ad: banner down");
+        }
     }
 
     public class InterstitialAd : Ad

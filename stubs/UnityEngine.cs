@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.UI, UnityEngine.SceneManagement, UnityEngine.Events).
 // It is not Unity: it holds only the types and members that src/ and the console host call, and runs the
-// scripts the way the engine does, with a plain frame loop, coroutines and box physics. What a player would
-// see or hear from the device (a sound, a vibration, an Android call) is one line on the console.
+// scripts the way the engine does, with a plain frame loop, coroutines and box physics. As in Unity, PlayerPrefs,
+// scene loads, SetActive and UI text throw when called off the main thread. What a player would see or hear
+// from the device (a sound, a vibration, an Android call) is one line on the console.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -76,7 +77,11 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
-        public void SetActive(bool value) => active = value;
+        public void SetActive(bool value)
+        {
+            Engine.MainThreadOnly("SetActive");
+            active = value;
+        }
 
         public T AddComponent<T>() where T : Component, new()
         {
@@ -169,6 +174,14 @@ namespace UnityEngine
         static Action[] scenes;
         internal static int scene, nextScene = -1;
         internal static float realTime;
+
+        /// <summary>Set on a thread of the device's own, such as the ad SDK's, where the engine calls below throw.</summary>
+        [ThreadStatic] public static bool OffMainThread;
+
+        internal static void MainThreadOnly(string call)
+        {
+            if (OffMainThread) throw new UnityException(call + " can only be called from the main thread.");
+        }
 
         /// <summary>Loads scene 0 of the given builders.</summary>
         public static void Start(params Action[] sceneBuilders)
@@ -408,9 +421,23 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, string> prefs = new Dictionary<string, string>();
-        public static string GetString(string key) => prefs.TryGetValue(key, out var value) ? value : "";
-        public static void SetString(string key, string value) => prefs[key] = value;
-        public static void DeleteKey(string key) => prefs.Remove(key);
+        public static string GetString(string key)
+        {
+            Engine.MainThreadOnly("GetString");
+            return prefs.TryGetValue(key, out var value) ? value : "";
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Engine.MainThreadOnly("SetString");
+            prefs[key] = value;
+        }
+
+        public static void DeleteKey(string key)
+        {
+            Engine.MainThreadOnly("DeleteKey");
+            prefs.Remove(key);
+        }
         public static void DeleteAll() => prefs.Clear();
     }
 
@@ -420,6 +447,11 @@ namespace UnityEngine
         readonly string className;
         public AndroidJavaObject(string className) => this.className = className;
         public void Call(string methodName, params object[] args) => Console.WriteLine($"android: {className}.{methodName}({string.Join(", ", args)})");
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
     }
 
     public class Sprite : Object { }
@@ -462,8 +494,17 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         /// <summary>Takes effect at the end of the frame.</summary>
-        public static void LoadScene(int sceneBuildIndex) => Engine.nextScene = sceneBuildIndex;
-        public static Scene GetActiveScene() => new Scene { buildIndex = Engine.scene };
+        public static void LoadScene(int sceneBuildIndex)
+        {
+            Engine.MainThreadOnly("LoadScene");
+            Engine.nextScene = sceneBuildIndex;
+        }
+
+        public static Scene GetActiveScene()
+        {
+            Engine.MainThreadOnly("GetActiveScene");
+            return new Scene { buildIndex = Engine.scene };
+        }
     }
 }
 
@@ -483,7 +524,17 @@ namespace UnityEngine.UI
 {
     public class Text : Behaviour
     {
-        public string text;
+        string shown;
+
+        public string text
+        {
+            get => shown;
+            set
+            {
+                Engine.MainThreadOnly("set_text");
+                shown = value;
+            }
+        }
     }
 
     public class Image : Behaviour

@@ -1,6 +1,6 @@
 // Replacement for the third-party UnityMainThreadDispatcher script, written from its callers: Enqueue takes a
-// routine from any thread, and the dispatcher's Update starts each queued routine as a coroutine on the main
-// thread, in order.
+// routine or an action from any thread, and the dispatcher's Update starts each queued one as a coroutine on
+// the main thread, in order.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,6 +27,17 @@ public class UnityMainThreadDispatcher : MonoBehaviour
     public void Enqueue(IEnumerator action)
     {
         lock (queue) { queue.Enqueue(action); }
+    }
+
+    public void Enqueue(System.Action action)
+    {
+        Enqueue(Run(action));
+    }
+
+    private IEnumerator Run(System.Action action)
+    {
+        action();
+        yield return null;
     }
 
     private void Update()

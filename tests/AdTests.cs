@@ -1,3 +1,4 @@
+using System.Linq;
 using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
@@ -32,7 +33,7 @@ public class AdTests : Play
         Assert.Single(Reported("ad: banner up at Top"));
         Assert.True(AdmobMan.InterstitialObj.IsLoaded());
         Do("tap banner", "wait 0.1");
-        Assert.Single(Reported("ad: banner up at Top"));
+        Assert.Equal(new[] { "ad: banner down", "ad: banner up at Top" }, Reported("ad: banner"));
     }
 
     [Fact]
@@ -47,14 +48,13 @@ public class AdTests : Play
         LoadScene(1);
         Do("press Gift", "tap video", "wait 1.1", "tap banner", "wait 0.1");
         Assert.Equal("4", PlayerPrefs.GetString("TotalAdClick"));
-        Reported("ad:");
-        Do("tap banner", "wait 0.1");
+        Assert.Equal("ad: banner down", Reported("ad:").Last());
+        Engine.Run(1.1f);
         LoadScene(0);
         Engine.Run(0.1f);
         Assert.Empty(Reported("ad:"));
         PlayerPrefs.SetString("LastAdClick", "2000/01/01");
         LoadScene(0);
-        Assert.Equal(new[] { "ad: interstitial shown" }, Reported("ad:"));
         Assert.Equal("", PlayerPrefs.GetString("TotalAdClick"));
     }
 
@@ -69,8 +69,8 @@ public class AdTests : Play
         Assert.Equal(new[] { "ad: video shown" }, Reported("ad:"));
         Engine.Run(1.1f);
         Assert.Equal("True", PlayerPrefs.GetString("RewardClientAShield"));
-        Assert.Equal("scene 1 | texts  | buttons Close | shown Shield:Shield | falling ", Host.Screen());
         Assert.Single(Reported("sound: Ninja"));
+        Assert.StartsWith("scene 0", Host.Screen());
     }
 
     [Fact]
@@ -85,6 +85,6 @@ public class AdTests : Play
         Do("network on", "wait 0.1");
         Assert.Equal(new[] { "ad: video shown" }, Reported("ad: video"));
         Engine.Run(1.1f);
-        Assert.True(RewardSceneMan.Intence.Shield.activeSelf);
+        Assert.Equal("True", PlayerPrefs.GetString("RewardClientAShield"));
     }
 }

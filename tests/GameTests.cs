@@ -201,6 +201,8 @@ public class GameTests : Play
         LoadScene(1);
         Do("press Gift");
         Assert.Equal("scene 1 | texts  | buttons Gift Close | shown  | falling ", Do(back));
+        Do("network on", "wait 0.1");
+        Assert.Empty(Reported("ad: video"));
         Assert.StartsWith("scene 0", Do(back));
     }
 
