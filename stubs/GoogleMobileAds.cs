@@ -60,7 +60,7 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdStarted, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
-        readonly string kind;
+        private protected readonly string kind;
         bool loaded;
 
         internal Ad(string kind) => this.kind = kind;
@@ -136,8 +136,8 @@ namespace GoogleMobileAds.Api
 
         public void Destroy()
         {
-            if (MobileAds.OnScreen.GetValueOrDefault("banner") != this) return;
-            MobileAds.OnScreen.Remove("banner");
+            if (MobileAds.OnScreen.GetValueOrDefault(kind) != this) return;
+            MobileAds.OnScreen.Remove(kind);
             Console.WriteLine("ad: banner down");
         }
     }

@@ -176,7 +176,7 @@ namespace UnityEngine
         internal static float realTime;
 
         /// <summary>Set on a thread of the device's own, such as the ad SDK's, where the engine calls below throw.</summary>
-        [ThreadStatic] public static bool OffMainThread;
+        [ThreadStatic] internal static bool OffMainThread;
 
         internal static void MainThreadOnly(string call)
         {
