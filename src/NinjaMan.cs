@@ -108,7 +108,7 @@ public class NinjaMan : MonoBehaviour
                 yield return null;
             }
             ShieldObj.gameObject.GetComponent<Animator>().enabled = false;
-            ShieldObj.gameObject.transform.localPosition = new Vector3(0,0,0);
+            ShieldObj.gameObject.transform.localPosition = Vector3.zero;
             IsShieldEnable = false;
             ShieldObj.gameObject.SetActive(false);
             StopAllCoroutines();
@@ -117,7 +117,7 @@ public class NinjaMan : MonoBehaviour
 
         yield return new WaitForSeconds(LastTime);
         ShieldObj.gameObject.GetComponent<Animator>().enabled = false;
-        ShieldObj.gameObject.transform.localPosition = new Vector3(0,0,0);
+        ShieldObj.gameObject.transform.localPosition = Vector3.zero;
         yield return new WaitForSeconds(2);
     
         IsShieldEnable = false;
